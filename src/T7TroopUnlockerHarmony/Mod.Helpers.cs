@@ -19,13 +19,13 @@ namespace T7TroopUnlockerHarmony
         public static bool Prefix(ref int __result, CharacterObject character, bool dailyUpdate = false)
         {
             // graph degradation of troop available for recruitment by tier.
-            int minimumTroopTier = Campaign.Current.Models.CharacterStatsModel.GetTier(character);
+            int troopTier = Campaign.Current.Models.CharacterStatsModel.GetTier(character);
             int maximumTroopTier = Campaign.Current.Models.CharacterStatsModel.MaxCharacterTier;
 
             // Both bounds shrink as tier rises; with a maximum tier of 7, a tier 3 troop gives 8
             // and 20, and a top-tier troop gives 0 for both.
-            int maximumRecruitmentCount = (maximumTroopTier - minimumTroopTier) * 2;
-            int minimumRecruitmentCount = (maximumTroopTier - minimumTroopTier) * 5;
+            int minimumRecruitmentCount = (maximumTroopTier - troopTier) * 2;
+            int maximumRecruitmentCount = (maximumTroopTier - troopTier) * 5;
             float randomFloat1 = MBRandom.RandomFloat;
             float randomFloat2 = MBRandom.RandomFloat;
 
@@ -34,8 +34,8 @@ namespace T7TroopUnlockerHarmony
             // before clamping, and the clamp keeps at least 1 even when both bounds are 0.
             __result = MBRandom.RoundRandomized(
                 MBMath.ClampFloat(
-                    (randomFloat1 * randomFloat2 * (minimumRecruitmentCount - maximumRecruitmentCount) + maximumRecruitmentCount) * (dailyUpdate ? 0.1f : 1f)
-                , 1f, minimumRecruitmentCount)
+                    (randomFloat1 * randomFloat2 * (maximumRecruitmentCount - minimumRecruitmentCount) + minimumRecruitmentCount) * (dailyUpdate ? 0.1f : 1f)
+                , 1f, maximumRecruitmentCount)
             );
             return false;
         }
