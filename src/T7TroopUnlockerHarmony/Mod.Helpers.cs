@@ -100,11 +100,11 @@ namespace T7TroopUnlockerHarmony
                 return false;
             }
             else {
-                int playerLessonPoints = party.MobileParty.PrisonRoster.GetElementXp(character);
+                int prisonerXp = party.MobileParty.PrisonRoster.GetElementXp(character);
                 conformityNeeded = __instance.GetConformityNeededToRecruitPrisoner(character);
                 // Recruitable once the prisoner's accumulated roster XP reaches the conformity
                 // needed.
-                __result = playerLessonPoints >= conformityNeeded;
+                __result = prisonerXp >= conformityNeeded;
                 return false;
             }
         }
